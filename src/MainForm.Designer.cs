@@ -160,6 +160,7 @@ namespace Custom.DemoSF
             this.btnOpen.Name = "btnOpen";
             this.btnOpen.Size = new System.Drawing.Size(100, 25);
             this.btnOpen.Text = "Open";
+            this.btnOpen.Click += new System.EventHandler(this.btnOpen_Click);
             // 
             // btnClose
             // 
@@ -168,6 +169,7 @@ namespace Custom.DemoSF
             this.btnClose.Name = "btnClose";
             this.btnClose.Size = new System.Drawing.Size(100, 25);
             this.btnClose.Text = "Close";
+            this.btnClose.Click += new System.EventHandler(this.btnClose_Click);
             // 
             // lblStatus
             // 
@@ -196,6 +198,7 @@ namespace Custom.DemoSF
             this.btnSend.Name = "btnSend";
             this.btnSend.Size = new System.Drawing.Size(100, 25);
             this.btnSend.Text = "Send";
+            this.btnSend.Click += new System.EventHandler(this.btnSend_Click);
             // 
             // txtLog
             // 

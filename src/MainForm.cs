@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.IO.Ports;
+using System.Threading;
 using System.Windows.Forms;
 using Custom.DemoSF.Config;
 
@@ -21,6 +22,9 @@ namespace Custom.DemoSF
 
         private SerialPortParams _serialParams = new SerialPortParams();
         private AppLogParams _logParams = new AppLogParams();
+        private SerialPortComunication _serialPort;
+        private EthernetPortComunication _ethernetPort;
+        private int _counter;
 
         #endregion
 
@@ -148,6 +152,97 @@ namespace Custom.DemoSF
             _logParams.LogResponseEnabled = chkLogResponse.Checked;
         }
 
+        private void btnOpen_Click(object sender, EventArgs e)
+        {
+            try
+            {
+                bool opened;
+                _serialPort = null;
+                _ethernetPort = null;
+                if (rbSerial.Checked)
+                {
+                    _serialPort = new SerialPortComunication(_serialParams);
+                    _serialPort.PortStatusChangedEvent += new PortStatusEventHandler(Port_PortStatusChangedEvent);
+                    opened = _serialPort.OpenPort(chkCheckPrinter.Checked, SelectedProtocol);
+                }
+                else
+                {
+                    _ethernetPort = new EthernetPortComunication(txtAddress.Text, int.Parse(txtPort.Text));
+                    _ethernetPort.PortStatusChangedEvent += new PortStatusEventHandler(Port_PortStatusChangedEvent);
+                    opened = _ethernetPort.Connect();
+                }
+                if (!opened)
+                {
+                    AppLog.DisplayMessage("Open", "The link could not be opened", txtLog);
+                }
+            }
+            catch (Exception exc)
+            {
+                AppLog.LogMessageOnFile(exc);
+                AppLog.DisplayMessage("Open", exc.Message, txtLog);
+            }
+        }
+
+        private void btnClose_Click(object sender, EventArgs e)
+        {
+            if (_serialPort != null)
+            {
+                _serialPort.ClosePort();
+            }
+            else
+            {
+                _ethernetPort.CloseConnection();
+            }
+        }
+
+        private void btnSend_Click(object sender, EventArgs e)
+        {
+            _counter = (_counter + 1) % 100;
+            string counter = _counter.ToString();
+            string command = txtCommand.Text;
+            ProtocolType protocol = SelectedProtocol;
+            ThreadPool.QueueUserWorkItem(delegate { SendCommand(counter, command, protocol); });
+        }
+
+        private void Port_PortStatusChangedEvent(object sender, PortStatusEventArgs e)
+        {
+            bool opened = e.Status == PortStatusEventArgs.StatusType.Opened;
+            lblStatus.Text = e.Status.ToString();
+            btnOpen.Enabled = !opened;
+            btnClose.Enabled = opened;
+            btnSend.Enabled = opened;
+        }
+
         #endregion
+
+        /// <summary>
+        /// Sends the command on the open link and shows the answer; runs off the UI thread.
+        /// </summary>
+        private void SendCommand(string counter, string command, ProtocolType protocol)
+        {
+            try
+            {
+                string code = command.Substring(0, Math.Min(4, command.Length));
+                if (_logParams.LogRequestEnabled)
+                {
+                    AppLog.LogMessageOnFile(string.Format("Request {0}: {1}", counter, command));
+                }
+                byte[] sent = _serialPort != null ? _serialPort.WriteData(counter, command) : _ethernetPort.WriteData(counter, command);
+                AppLog.DisplayMessage("Sent", sent, txtLog);
+
+                PortDataResponse answer = _serialPort != null ? _serialPort.ReadData(code, protocol) : _ethernetPort.ReadData(code, protocol);
+                AppLog.DisplayLogData("Received", answer, txtLog);
+                AppLog.DisplayMessage("Answer", answer.VerboseMessage, txtLog);
+                if (_logParams.LogResponseEnabled)
+                {
+                    AppLog.LogMessageOnFile(string.Format("Response {0}: {1}", counter, answer.VerboseMessage));
+                }
+            }
+            catch (Exception exc)
+            {
+                AppLog.LogMessageOnFile(exc);
+                AppLog.DisplayMessage("Send", exc.Message, txtLog);
+            }
+        }
     }
 }

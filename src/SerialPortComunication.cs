@@ -162,7 +162,10 @@ namespace Custom.DemoSF
 
             try
             {
-                comPort.ReadExisting();
+                if (comPort.BytesToRead > 0)
+                {
+                    comPort.ReadExisting();
+                }
                 comPort.Write(send, 0, send.Length);
             }
             catch (Exception exc)
