@@ -41,7 +41,8 @@ namespace Custom.DemoSF.Tests
 
         public void Dispose()
         {
-            _process.Kill();
+            // SIGTERM, so that the printer removes its device link
+            Process.Start("kill", _process.Id.ToString()).WaitForExit();
             _process.WaitForExit();
         }
     }
