@@ -92,7 +92,6 @@ namespace Custom.DemoSF
             if (ReadSetting(ini, "Log", "LogRequest", out value)) _logParams.LogRequestEnabled = bool.Parse(value);
             if (ReadSetting(ini, "Log", "LogResponse", out value)) _logParams.LogResponseEnabled = bool.Parse(value);
 
-            rbSerial.Checked = !rbEthernet.Checked;
             pgSerial.SelectedObject = _serialParams;
             cmbProtocol.SelectedItem = protocol;
             cmbEncoding.SelectedItem = encoding;
