@@ -75,7 +75,10 @@ def main():
                     data = os.read(master, 4096)
                     send = lambda reply: os.write(master, reply)
                 else:
-                    data = link.recv(4096)
+                    try:
+                        data = link.recv(4096)
+                    except ConnectionResetError:
+                        data = b""
                     send = link.sendall
                     if not data:
                         link.close()
