@@ -128,7 +128,7 @@ namespace Custom.DemoSF
                 char[] characters = text.ToCharArray();
 
                 foreach (char character in characters)
-                    byteList.Add(GetAsciiValue(Convert.ToInt16(character)));
+                    byteList.Add(GetAsciiValue(Convert.ToInt32(character)));
             }
 
             // Return the collected byte list
@@ -137,7 +137,7 @@ namespace Custom.DemoSF
 
         public static byte GetByteFromChar(char charVal)
         {
-            return GetAsciiValue(Convert.ToInt16(charVal));
+            return GetAsciiValue(Convert.ToInt32(charVal));
         }
 
         public static short GetIntFromByte(int asciiVal)
@@ -145,7 +145,7 @@ namespace Custom.DemoSF
             return GetUnicodeValue(Convert.ToByte(asciiVal));
         }
 
-        private static byte GetAsciiValue(short unicodeVal)
+        private static byte GetAsciiValue(int unicodeVal)
         {
             // Check for valid ascii range
             if (unicodeVal < 128)

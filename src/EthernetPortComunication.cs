@@ -79,6 +79,7 @@ namespace Custom.DemoSF
                 if (clientSocket.Connected)
                 {
 					clientSocket.Close();
+					clientSocket = new TcpClient();
                 }
                 success = true;
                 OnPortStatusChangedEvent(
@@ -149,7 +150,7 @@ namespace Custom.DemoSF
             bool responseOnTimeout = false;
             if (pc != null)
             {
-                timeout = Math.Min(MINIMUM_TIMEOUT, Math.Max(MINIMUM_TIMEOUT, pc.Timeout * 1000));
+                timeout = Math.Max(MINIMUM_TIMEOUT, pc.Timeout * 1000);
                 responseOnTimeout = pc.ResponseOnTimeout;
             }
             DateTime startTime = DateTime.Now;

@@ -170,7 +170,7 @@ namespace Custom.DemoSF
                                 testReg = new Regex("^[a-zA-Z]*$");
                                 if (testReg.IsMatch(txtToProcess.Substring(0, sepIndex)))
                                 {
-                                    pCom.ResponseOnTimeout = Convert.ToBoolean(txtToProcess.Substring(0, sepIndex));
+                                    pCom.ResponseOnTimeout = string.Equals(txtToProcess.Substring(0, sepIndex), bool.TrueString, StringComparison.OrdinalIgnoreCase);
                                     txtToProcess = txtToProcess.Substring(sepIndex);
                                     txtToProcess = txtToProcess.Trim(new char[] { ' ', '\t' });
                                 }
@@ -184,8 +184,8 @@ namespace Custom.DemoSF
                                     pCom.Timeout = Convert.ToInt32(txtToProcess);
                                 }
                             }
+                            return pCom;
                         }
-                        return pCom;
                     }
                 }
             }

@@ -187,7 +187,7 @@ namespace Custom.DemoSF
             bool responseOnTimeout = false;
             if (pCom != null)
             {
-                timeoutMs = Math.Min(MINIMUM_TIMEOUT, Math.Max(MINIMUM_TIMEOUT, pCom.Timeout * 1000));
+                timeoutMs = Math.Max(MINIMUM_TIMEOUT, pCom.Timeout * 1000);
                 responseOnTimeout = pCom.ResponseOnTimeout;
             }
             DateTime startTime = DateTime.Now;

@@ -50,6 +50,11 @@ namespace Custom.DemoSF.Tests
                 Assert.Equal("Opened", window.Do(() => window.Get<Label>("lblStatus").Text));
                 Assert.True(window.Do(() => window.Get<Button>("btnSend").Enabled));
                 SendAndClose(window);
+
+                // the same link opens again after it is closed
+                EthernetPortComunication link = new EthernetPortComunication("127.0.0.1", printer.Port);
+                Assert.True(link.Connect() && link.CloseConnection() && link.Connect());
+                link.CloseConnection();
             }
 
             string fileLog = File.ReadAllText("DemoSFLog.txt");

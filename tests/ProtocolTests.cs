@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Threading;
 using Xunit;
 
 namespace Custom.DemoSF.Tests
@@ -17,7 +18,7 @@ namespace Custom.DemoSF.Tests
             Assert.Equal(new byte[] { 2, (byte)'0', (byte)'5', (byte)'0', (byte)'A', 0xd5, (byte)'2', (byte)'7', 3 }, sent);
         }
 
-        private static PortDataResponse Answer(byte[] answer, string command, MainForm.ProtocolType protocol)
+        private static PortDataResponse Answer(byte[] answer, string command, MainForm.ProtocolType protocol, int delay = 0)
         {
             TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();
@@ -27,8 +28,10 @@ namespace Custom.DemoSF.Tests
                 Assert.True(link.Connect());
                 using (Socket peer = listener.AcceptSocket())
                 {
-                    peer.Send(answer);
+                    Thread printer = new Thread(delegate() { Thread.Sleep(delay); peer.Send(answer); });
+                    printer.Start();
                     PortDataResponse response = link.ReadData(command, protocol);
+                    printer.Join();
                     link.CloseConnection();
                     return response;
                 }
@@ -61,7 +64,7 @@ namespace Custom.DemoSF.Tests
         public void CommandFileOverridesTheBuiltInList()
         {
             TestWindow.UseNewWorkingDirectory();
-            File.WriteAllText("Command.cfg", "// code length [true|false] [timeout]\r\n1109 12 true 3\r\n");
+            File.WriteAllText("Command.cfg", "// code length [true|false] [timeout]\r\nCODE LENGTH FLAG TIMEOUT\r\n1109 12 true 3\r\n1002 4 yes 10\r\n");
             // the list is read once a process: read it in a new AppDomain
             AppDomain domain = AppDomain.CreateDomain("Command.cfg", null, AppDomain.CurrentDomain.SetupInformation);
             try
@@ -69,6 +72,9 @@ namespace Custom.DemoSF.Tests
                 domain.DoCallBack(ReadCommands);
                 Assert.Equal("12 True 3", domain.GetData("1109"));
                 Assert.Equal("10 False 7", domain.GetData("1001"));
+                Assert.Equal("4 False 10", domain.GetData("1002"));
+                // 1002 waits its 10 s, past the 8 s minimum, for an ACK that comes after 9 s
+                Assert.Equal("6 ", domain.GetData("answer"));
             }
             finally
             {
@@ -78,11 +84,12 @@ namespace Custom.DemoSF.Tests
 
         private static void ReadCommands()
         {
-            foreach (string code in new string[] { "1109", "1001" })
+            foreach (string code in new string[] { "1109", "1001", "1002" })
             {
                 ProtocolCommand command = ProtocolCommandList.GetPotocolCommand(code);
                 AppDomain.CurrentDomain.SetData(code, string.Format("{0} {1} {2}", command.ResponseLength, command.ResponseOnTimeout, command.Timeout));
             }
+            AppDomain.CurrentDomain.SetData("answer", Answer(new byte[] { 6 }, "1002", MainForm.ProtocolType.Standard, 9000).Value);
         }
     }
 }
