@@ -145,7 +145,7 @@ namespace Custom.DemoSF
             StringBuilder meaning = new StringBuilder();
             StringBuilder sb = new StringBuilder();
 
-            ProtocolCommand pc = ProtocolCommandList.GetPotocolCommand(command);
+            ProtocolCommand pc = ProtocolCommandList.GetProtocolCommand(command);
             int timeout = MINIMUM_TIMEOUT;
             bool responseOnTimeout = false;
             if (pc != null)

@@ -120,7 +120,7 @@ namespace Custom.DemoSF
                 List<ProtocolCommand> extCommands = new List<ProtocolCommand>();
                 for (int i = 0; i < commands.Length; i++)
                 {
-                    ProtocolCommand pCom = BuildPotocolCommand(commands[i]);
+                    ProtocolCommand pCom = BuildProtocolCommand(commands[i]);
                     if (pCom != null)
                     {
                         extCommands.Add(pCom);
@@ -134,7 +134,7 @@ namespace Custom.DemoSF
             }
         }
 
-        private static ProtocolCommand BuildPotocolCommand(string txt)
+        private static ProtocolCommand BuildProtocolCommand(string txt)
         {
             string txtToProcess = txt;
             if (!string.IsNullOrEmpty(txtToProcess))
@@ -192,7 +192,7 @@ namespace Custom.DemoSF
             return null;
         }
 
-        public static ProtocolCommand GetPotocolCommand(string cmdText)
+        public static ProtocolCommand GetProtocolCommand(string cmdText)
         {
             if (externalList != null && externalList.Length > 0)
             {

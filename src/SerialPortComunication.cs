@@ -182,7 +182,7 @@ namespace Custom.DemoSF
 
             //GESTIONE TIMEOUT
             ProtocolCommand pCom;
-            pCom = ProtocolCommandList.GetPotocolCommand(command);
+            pCom = ProtocolCommandList.GetProtocolCommand(command);
             int timeoutMs = MINIMUM_TIMEOUT;
             bool responseOnTimeout = false;
             if (pCom != null)

@@ -86,7 +86,7 @@ namespace Custom.DemoSF.Tests
         {
             foreach (string code in new string[] { "1109", "1001", "1002" })
             {
-                ProtocolCommand command = ProtocolCommandList.GetPotocolCommand(code);
+                ProtocolCommand command = ProtocolCommandList.GetProtocolCommand(code);
                 AppDomain.CurrentDomain.SetData(code, string.Format("{0} {1} {2}", command.ResponseLength, command.ResponseOnTimeout, command.Timeout));
             }
             AppDomain.CurrentDomain.SetData("answer", Answer(new byte[] { 6 }, "1002", MainForm.ProtocolType.Standard, 9000).Value);
