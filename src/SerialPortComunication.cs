@@ -52,8 +52,7 @@ namespace Custom.DemoSF
 
         public bool OpenPort(bool chekIfOpened, MainForm.ProtocolType protocol)
         {
-            bool result = false;
-            result = OpenPort();
+            bool result = OpenPort();
             if (result)
             {
                 if (chekIfOpened)
@@ -141,19 +140,17 @@ namespace Custom.DemoSF
             counter = counter.PadLeft(2, '0');
             int crc = 0;
 
-            char[] nsaka = counter.ToString().ToCharArray();
+            char[] counterArray = counter.ToCharArray();
             char[] mexarr = msg.ToCharArray();
 
             crc += Convert.ToInt32(zero);
-            for (int i = 0; i < nsaka.Length; i++)
+            for (int i = 0; i < counterArray.Length; i++)
             {
-                int tmp = Convert.ToInt32(nsaka[i]);
-                crc += tmp;
+                crc += Convert.ToInt32(counterArray[i]);
             }
             for (int i = 0; i < mexarr.Length; i++)
             {
-                int tmp = CustomEncoding.GetByteFromChar(mexarr[i]);
-                crc += tmp;
+                crc += CustomEncoding.GetByteFromChar(mexarr[i]);
             }
 
             crc %= 100;
@@ -176,13 +173,12 @@ namespace Custom.DemoSF
         }
         public PortDataResponse ReadData(string command,MainForm.ProtocolType prot)
         {
-            bool ackRecogniced = false;
+            bool ackRecognized = false;
+            StringBuilder sbMeaning = new StringBuilder();
             StringBuilder sbValue = new StringBuilder();
-            StringBuilder sbValue2 = new StringBuilder();
 
             //GESTIONE TIMEOUT
-            ProtocolCommand pCom;
-            pCom = ProtocolCommandList.GetProtocolCommand(command);
+            ProtocolCommand pCom = ProtocolCommandList.GetProtocolCommand(command);
             int timeoutMs = MINIMUM_TIMEOUT;
             bool responseOnTimeout = false;
             if (pCom != null)
@@ -201,15 +197,15 @@ namespace Custom.DemoSF
             if (comPort.BytesToRead > 0)
             {
                 short intOfByteRead = CustomEncoding.GetIntFromByte(comPort.ReadByte());
-                sbValue2.Append(intOfByteRead + " ");
+                sbValue.Append(intOfByteRead + " ");
                 switch (intOfByteRead)
                 {
                     case 6:
-                        sbValue.Append("ACK ");
-                        ackRecogniced = true;
+                        sbMeaning.Append("ACK ");
+                        ackRecognized = true;
                         break;
                     case 21:
-                        sbValue.Append("NAK ");
+                        sbMeaning.Append("NAK ");
                         break;
                 }
             }
@@ -233,20 +229,20 @@ namespace Custom.DemoSF
                     }
 
                     short intOfByteRead = CustomEncoding.GetIntFromByte(comPort.ReadByte());
-                    sbValue2.Append(intOfByteRead + " ");
+                    sbValue.Append(intOfByteRead + " ");
                     switch (intOfByteRead)
                     {
                         case 2:
-                            sbValue.Append("STX ");
+                            sbMeaning.Append("STX ");
                             break;
                         case 3:
-                            sbValue.Append(" ETX");
+                            sbMeaning.Append(" ETX");
                             readEtx = true;
                             break;
                     }
                     if (intOfByteRead >= 30)
                     {
-                        sbValue.Append(Convert.ToChar(intOfByteRead));
+                        sbMeaning.Append(Convert.ToChar(intOfByteRead));
                     }
                 }
             }
@@ -256,7 +252,7 @@ namespace Custom.DemoSF
                 {
                     int dataRead = 0;
                     int retryTime = 0;
-                    if (ackRecogniced && pCom != null)
+                    if (ackRecognized && pCom != null)
                     {
                         while ((dataRead < pCom.ResponseLength) && (DateTime.Now.Subtract(startTime).TotalMilliseconds < timeoutMs))
                         {
@@ -265,10 +261,10 @@ namespace Custom.DemoSF
                                 retryTime = 0;
                                 short intOfByteRead = CustomEncoding.GetIntFromByte(comPort.ReadByte());
                                 dataRead++;
-                                sbValue2.Append(intOfByteRead + " ");
+                                sbValue.Append(intOfByteRead + " ");
                                 if (intOfByteRead >= 30)
                                 {
-                                    sbValue.Append(Convert.ToChar(intOfByteRead));
+                                    sbMeaning.Append(Convert.ToChar(intOfByteRead));
                                 }
                             }
                             else
@@ -287,7 +283,7 @@ namespace Custom.DemoSF
                     }
                     else
                     {
-                        if (!ackRecogniced)
+                        if (!ackRecognized)
                         {
                             while ((dataRead < 5) && (DateTime.Now.Subtract(startTime).TotalMilliseconds < timeoutMs))
                             {
@@ -296,10 +292,10 @@ namespace Custom.DemoSF
                                     retryTime = 0;
                                     short intOfByteRead = CustomEncoding.GetIntFromByte(comPort.ReadByte());
                                     dataRead++;
-                                    sbValue2.Append(intOfByteRead + " ");
+                                    sbValue.Append(intOfByteRead + " ");
                                     if (intOfByteRead >= 30)
                                     {
-                                        sbValue.Append(Convert.ToChar(intOfByteRead));
+                                        sbMeaning.Append(Convert.ToChar(intOfByteRead));
                                     }
                                 }
                                 else
@@ -318,7 +314,7 @@ namespace Custom.DemoSF
                         }
                     }
                 }           
-            return new PortDataResponse(sbValue2.ToString(), sbValue.ToString());
+            return new PortDataResponse(sbValue.ToString(), sbMeaning.ToString());
         }
 
         public event PortStatusEventHandler PortStatusChangedEvent
