@@ -102,23 +102,20 @@ namespace Custom.DemoSF
 
             counter = counter.PadLeft(2, '0');
             int checkSum = 0;
-            char[] counterArray = counter.ToString().ToCharArray();
+            char[] counterArray = counter.ToCharArray();
             char[] msgArray = msg.ToCharArray();
             checkSum += Convert.ToInt32(zero);
-            int currentByte = 0;
 
             for (int i = 0; i < counterArray.Length; i++)
             {
-                currentByte = Convert.ToInt32(counterArray[i]);
-                checkSum += currentByte;
+                checkSum += Convert.ToInt32(counterArray[i]);
             }
 
             for (int i = 0; i < msgArray.Length; i++)
             {
-                currentByte = CustomEncoding.GetByteFromChar(msgArray[i]);
-                checkSum += currentByte;
+                checkSum += CustomEncoding.GetByteFromChar(msgArray[i]);
             }
-            checkSum = (checkSum) % 100;
+            checkSum %= 100;
 
             string finalMsg = string.Format("{0}{1}{2}{3}{4}{5}", stx, counter, zero, msg, checkSum.ToString().PadLeft(2, '0'), etx);
 
