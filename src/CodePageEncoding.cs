@@ -128,7 +128,7 @@ namespace Custom.DemoSF
                 char[] characters = text.ToCharArray();
 
                 foreach (char character in characters)
-                    byteList.Add(GetAsciiValue(Convert.ToInt32(character)));
+                    byteList.Add(GetAsciiValue(character));
             }
 
             // Return the collected byte list
@@ -137,7 +137,7 @@ namespace Custom.DemoSF
 
         public static byte GetByteFromChar(char charVal)
         {
-            return GetAsciiValue(Convert.ToInt32(charVal));
+            return GetAsciiValue(charVal);
         }
 
         public static short GetIntFromByte(int asciiVal)
@@ -166,7 +166,7 @@ namespace Custom.DemoSF
         {
             // Check for valid ascii range
             if (asciiVal < 128)
-                return Convert.ToInt16(asciiVal);
+                return asciiVal;
 
             // Here we find the ascii value in the code page list
             foreach (CodePageItem cpItem in codePageList)
