@@ -53,9 +53,7 @@ namespace Custom.DemoSF.Config
             const int SIZE = 1023;
             StringBuilder strResult = new StringBuilder(SIZE);
             GetPrivateProfileString(section, key, string.Empty, strResult, SIZE, Path);
-            string strResultAsString = strResult.ToString();
-            return strResultAsString;
-
+            return strResult.ToString();
         }
     }
 }
